@@ -285,7 +285,7 @@ namespace TurbinaDiseno
                 {
                     // Each profile point is rotated by the twist teta and scaled by the chord, and
                     // the section radius becomes z.
-                    x = (sec_i.Coef.perfilNACA0012[j, 0] * System.Math.Cos(sec_i.teta) - sec_i.Coef.perfilNACA0012[j, 1] * System.Math.Sin(sec_i.teta)) * sec_i.lc;
+                    x = (sec_i.Coef.perfilNACA0012[j, 0] * System.Math.Cos(sec_i.teta) + sec_i.Coef.perfilNACA0012[j, 1] * System.Math.Sin(sec_i.teta)) * sec_i.lc;
                     y = (-sec_i.Coef.perfilNACA0012[j, 0] * System.Math.Sin(sec_i.teta) + sec_i.Coef.perfilNACA0012[j, 1] * System.Math.Cos(sec_i.teta)) * sec_i.lc;
                     z = sec_i.r;
 
@@ -384,7 +384,7 @@ namespace TurbinaDiseno
             foutput.WriteLine("{0,12:S} {1,12:S} {2,12:S} {3,12:S} {4,12:S} {5,12:S} {6,12:S} {7,12:S} {8,12:S} {9,12:S} {10,12:S} {11,12:S}",
                 "r", "xca", "yca", "xcp", "ycp", "lca", "Area", "Icc", "Inn", "Jpp", "lc", "teta");
             foutput.WriteLine("{0,12:S} {1,12:S} {2,12:S} {3,12:S} {4,12:S} {5,12:S} {6,12:S} {7,12:S} {8,12:S} {9,12:S} {10,12:S} {11,12:S}",
-                "[m]", "[m]", "[m]", "[m]", "[m]","[m]", "[m2]", "[m4]", "[m4]", "[m4]", "[m]", "[deg]");
+                "[m]", "[m]", "[m]", "[m]", "[m]","[m]", "[m2]", "[m4]", "[m4]", "[m4]", "[m]", "[rad]");
             foutput.Flush();
             for (int i = 0; i < N_segmentos; i++)
             {
@@ -400,6 +400,7 @@ namespace TurbinaDiseno
                 sec_i.Coef.Icc *= sec_i.lc * sec_i.lc * sec_i.lc * sec_i.lc;
                 sec_i.Coef.Inn *= sec_i.lc * sec_i.lc * sec_i.lc * sec_i.lc;
                 sec_i.Coef.Jpp *= sec_i.lc * sec_i.lc * sec_i.lc * sec_i.lc;
+                sec_i.Coef.lca *= sec_i.lc;
                 // xca is saved before it is overwritten, because yca must also be projected from
                 // the chordwise value and not from the value just converted to metres.
                 xca = sec_i.Coef.xca;

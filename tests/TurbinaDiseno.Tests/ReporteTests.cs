@@ -102,6 +102,34 @@ public class ReporteTests : IClassFixture<ReporteFixture>
     }
 
     [Fact]
+    public void BladeStress_lcaEnMetrosYSignoDeLaTensionNormal()
+    {
+        Assert.EndsWith("[rad]", L[Reporte.Linea(L, "Section Structural Properties") + 2]);
+        Assert.All(Filas("Section Structural Properties", 3), f => Assert.True(Reporte.Num(f[5]) < Reporte.Num(f[10])));
+        var momentos = Filas("Forces by Momentum Theory", 4);
+        var tensiones = Filas("Output   : Stresses", 4);
+        for (int i = 0; i < N; i++)
+            Assert.True(Reporte.Num(momentos[i][10]) * Reporte.Num(tensiones[i][2]) >= 0);
+    }
+
+    [Fact]
+    public void SectionGeometry_ContornoGiradoYEscaladoPorLaCuerda()
+    {
+        double[,] perfil = new CoeficientesAerodinamicos().perfilNACA0012;
+        var secciones = Filas("r [m]     v1 [m/s]", 1);
+        for (int i = 0; i < N; i++)
+        {
+            double lc = Reporte.Num(secciones[i][4]);
+            var puntos = Reporte.Tabla(L, Reporte.Linea(L, string.Format("Section {0,10:D}", i)) + 1);
+            for (int j = 0; j < 102; j++)
+            {
+                double distancia = Math.Sqrt(Math.Pow(Reporte.Num(puntos[j][0]), 2) + Math.Pow(Reporte.Num(puntos[j][1]), 2));
+                Assert.Equal(lc * Math.Sqrt(perfil[j, 0] * perfil[j, 0] + perfil[j, 1] * perfil[j, 1]), distancia, 2e-4);
+            }
+        }
+    }
+
+    [Fact]
     public void Main_NumeroDeArgumentosErroneo_SaleConCodigo1SinFichero()
     {
         string salida = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
