@@ -913,7 +913,7 @@ namespace TurbinaDiseno
             while (i < 1001);
 
             // Evaluación en caso de no convergencia
-            if (a <= 0 || aprima <= 0 || i >= 1000)
+            if (alfa <= 0 || a <= 0 || aprima <= 0 || i >= 1000)
                 return false;
 
             // Datos obtenidos del estado final obtenido
