@@ -159,7 +159,7 @@ namespace TurbinaDiseno
             double Pi1_ap_ga;
             double Pi1_ap_gap;
             double div;
-            double gamma2;
+            double vRelativa;
             double ErrorPi;
 
             // Transferencia de variables miembro
@@ -193,8 +193,8 @@ namespace TurbinaDiseno
                         {
                             // Cálculo de gamma y alfa en cada paso
                             gamma = Math.Atan((v1 * (1.0 - a)) / (omega * r * (1.0 + aprima)));
-                            gamma2 = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
-                            NumReynolds = gamma2 * lc / 1.75e-6;
+                            vRelativa = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
+                            NumReynolds = vRelativa * lc / 1.75e-6;
                             alfa = gamma - teta;
 
                             // Any break with alfa <= 0 is caught by the check after the loop, so
@@ -241,8 +241,8 @@ namespace TurbinaDiseno
                             // Cálculo de Jacobiano con derivada por diferencias finitas
                             a *= 1.01;
                             gamma = Math.Atan((v1 * (1.0 - a)) / (omega * r * (1.0 + aprima)));
-                            gamma2 = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
-                            NumReynolds = gamma2 * lc / 1.75e-6;
+                            vRelativa = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
+                            NumReynolds = vRelativa * lc / 1.75e-6;
                             alfa = gamma - teta;
                             if (alfa <= 0)
                             {
@@ -261,8 +261,8 @@ namespace TurbinaDiseno
                             a = a_old;
                             aprima = aprima_old * 1.01;
                             gamma = Math.Atan((v1 * (1.0 - a)) / (omega * r * (1.0 + aprima)));
-                            gamma2 = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
-                            NumReynolds = gamma2 * lc / 1.75e-6;
+                            vRelativa = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
+                            NumReynolds = vRelativa * lc / 1.75e-6;
                             alfa = gamma - teta;
 
                             if (alfa <= 0)
@@ -307,8 +307,8 @@ namespace TurbinaDiseno
 
                         // Datos obtenidos del estado final obtenido
                         gamma = Math.Atan((v1 * (1.0 - a)) / (omega * r * (1.0 + aprima)));
-                        gamma2 = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
-                        NumReynolds = gamma2 * lc / 1.75e-6;
+                        vRelativa = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
+                        NumReynolds = vRelativa * lc / 1.75e-6;
                         alfa = gamma - teta;
                         CL = Coef.GetCL(alfa, NumReynolds);
                         CD = Coef.GetCD(alfa, NumReynolds);
@@ -332,9 +332,9 @@ namespace TurbinaDiseno
                         // used in the momentum forms, so both sides share the same constant. Power
                         // is torque times omega.
                         Ficm = 4.0 * Math.PI * 1000.0 * r * v1 * v1 * (1.0 - a) * a;
-                        Fild = 500 * (CL * Math.Cos(gamma) + CD * Math.Sin(gamma)) * gamma2 * gamma2 * lc * Np;
+                        Fild = 500 * (CL * Math.Cos(gamma) + CD * Math.Sin(gamma)) * vRelativa * vRelativa * lc * Np;
                         Ticm = 4.0 * Math.PI * 1000.0 * r * r * r * v1 * omega * (1.0 - a) * aprima;
-                        Tild = 500 * (CL * Math.Sin(gamma) - CD * Math.Cos(gamma)) * gamma2 * gamma2 * lc * Np * r;
+                        Tild = 500 * (CL * Math.Sin(gamma) - CD * Math.Cos(gamma)) * vRelativa * vRelativa * lc * Np * r;
                         Picm = Ticm * omega;
                         Pild = Tild * omega;
                         //2*|Pi_cm - Pi_ld|/|Pi_icm+Pi_ild|
@@ -375,7 +375,7 @@ namespace TurbinaDiseno
             double Pi1_ap_ga;
             double Pi1_ap_gap;
             double div;
-            double gamma2;
+            double vRelativa;
             // Holds the best state found so far, separate from the member fields that the loops
             // overwrite.
             seccion_aspa SO = new seccion_aspa();
@@ -407,8 +407,8 @@ namespace TurbinaDiseno
                         {
                             // Cálculo de gamma y alfa en cada paso
                             gamma = Math.Atan((v1 * (1.0 - a)) / (omega * r * (1.0 + aprima)));
-                            gamma2 = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
-                            NumReynolds = gamma2 * lc / 1.75e-6;
+                            vRelativa = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
+                            NumReynolds = vRelativa * lc / 1.75e-6;
                             alfa = gamma - teta;
 
                             if (alfa <= 0)
@@ -444,8 +444,8 @@ namespace TurbinaDiseno
                             // Cálculo de Jacobiano con derivada por diferencias finitas
                             a *= 1.01;
                             gamma = Math.Atan((v1 * (1.0 - a)) / (omega * r * (1.0 + aprima)));
-                            gamma2 = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
-                            NumReynolds = gamma2 * lc / 1.75e-6;
+                            vRelativa = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
+                            NumReynolds = vRelativa * lc / 1.75e-6;
                             alfa = gamma - teta;
                             if (alfa <= 0)
                             {
@@ -462,8 +462,8 @@ namespace TurbinaDiseno
                             a = a_old;
                             aprima = aprima_old * 1.01;
                             gamma = Math.Atan((v1 * (1.0 - a)) / (omega * r * (1.0 + aprima)));
-                            gamma2 = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
-                            NumReynolds = gamma2 * lc / 1.75e-6;
+                            vRelativa = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
+                            NumReynolds = vRelativa * lc / 1.75e-6;
                             alfa = gamma - teta;
 
                             if (alfa <= 0)
@@ -508,8 +508,8 @@ namespace TurbinaDiseno
 
                         // Datos obtenidos del estado final obtenido
                         gamma = Math.Atan((v1 * (1.0 - a)) / (omega * r * (1.0 + aprima)));
-                        gamma2 = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
-                        NumReynolds = gamma2 * lc / 1.75e-6;
+                        vRelativa = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
+                        NumReynolds = vRelativa * lc / 1.75e-6;
                         alfa = gamma - teta;
                         CL = Coef.GetCL(alfa, NumReynolds);
                         CD = Coef.GetCD(alfa, NumReynolds);
@@ -526,9 +526,9 @@ namespace TurbinaDiseno
                         }
 
                         Ficm = 4.0 * Math.PI * 1000.0 * r * v1 * v1 * (1.0 - a) * a;
-                        Fild = 500 * (CL * Math.Cos(gamma) + CD * Math.Sin(gamma)) * gamma2 * gamma2 * lc * Np;
+                        Fild = 500 * (CL * Math.Cos(gamma) + CD * Math.Sin(gamma)) * vRelativa * vRelativa * lc * Np;
                         Ticm = 4.0 * Math.PI * 1000.0 * r * r * r * v1 * omega * (1.0 - a) * aprima;
-                        Tild = 500 * (CL * Math.Sin(gamma) - CD * Math.Cos(gamma)) * gamma2 * gamma2 * lc * Np * r;
+                        Tild = 500 * (CL * Math.Sin(gamma) - CD * Math.Cos(gamma)) * vRelativa * vRelativa * lc * Np * r;
                         Picm = Ticm * omega;
                         Pild = Tild * omega;
                         //2*|Pi_ icm - Pi_ild|/|Pi_icm+Pi_ild|
@@ -573,7 +573,7 @@ namespace TurbinaDiseno
             double Pi1_ap_ga;
             double Pi1_ap_gap;
             double div;
-            double gamma2;
+            double vRelativa;
             seccion_aspa SO = new seccion_aspa();
             double ErrorPi;
 
@@ -602,8 +602,8 @@ namespace TurbinaDiseno
                     {
                         // Cálculo de gamma y alfa en cada paso
                         gamma = Math.Atan((v1 * (1.0 - a)) / (omega * r * (1.0 + aprima)));
-                        gamma2 = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
-                        NumReynolds = gamma2 * lc / 1.75e-6;
+                        vRelativa = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
+                        NumReynolds = vRelativa * lc / 1.75e-6;
                         alfa = gamma - teta;
 
                         if (alfa <= 0)
@@ -646,8 +646,8 @@ namespace TurbinaDiseno
                         // Cálculo de Jacobiano con derivada por diferencias finitas
                         a *= 1.01;
                         gamma = Math.Atan((v1 * (1.0 - a)) / (omega * r * (1.0 + aprima)));
-                        gamma2 = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
-                        NumReynolds = gamma2 * lc / 1.75e-6;
+                        vRelativa = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
+                        NumReynolds = vRelativa * lc / 1.75e-6;
                         alfa = gamma - teta;
                         if (alfa <= 0)
                         {
@@ -666,8 +666,8 @@ namespace TurbinaDiseno
                         a = a_old;
                         aprima = aprima_old * 1.01;
                         gamma = Math.Atan((v1 * (1.0 - a)) / (omega * r * (1.0 + aprima)));
-                        gamma2 = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
-                        NumReynolds = gamma2 * lc / 1.75e-6;
+                        vRelativa = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
+                        NumReynolds = vRelativa * lc / 1.75e-6;
                         alfa = gamma - teta;
 
                         if (alfa <= 0)
@@ -714,8 +714,8 @@ namespace TurbinaDiseno
 
                     // Datos obtenidos del estado final obtenido
                     gamma = Math.Atan((v1 * (1.0 - a)) / (omega * r * (1.0 + aprima)));
-                    gamma2 = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
-                    NumReynolds = gamma2 * lc / 1.75e-6;
+                    vRelativa = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
+                    NumReynolds = vRelativa * lc / 1.75e-6;
                     alfa = gamma - teta;
                     CL = Coef.GetCL(alfa, NumReynolds);
                     CD = Coef.GetCD(alfa, NumReynolds);
@@ -734,9 +734,9 @@ namespace TurbinaDiseno
                     }
 
                     Ficm = 4.0 * Math.PI * 1000.0 * r * v1 * v1 * (1.0 - a) * a * Fprandtl;
-                    Fild = 500 * (CL * Math.Cos(gamma) + CD * Math.Sin(gamma)) * gamma2 * gamma2 * lc * Np;
+                    Fild = 500 * (CL * Math.Cos(gamma) + CD * Math.Sin(gamma)) * vRelativa * vRelativa * lc * Np;
                     Ticm = 4.0 * Math.PI * 1000.0 * r * r * r * v1 * omega * (1.0 - a) * aprima * Fprandtl;
-                    Tild = 500 * (CL * Math.Sin(gamma) - CD * Math.Cos(gamma)) * gamma2 * gamma2 * lc * Np * r;
+                    Tild = 500 * (CL * Math.Sin(gamma) - CD * Math.Cos(gamma)) * vRelativa * vRelativa * lc * Np * r;
                     Picm = Ticm * omega;
                     Pild = Tild * omega;
 
@@ -803,7 +803,7 @@ namespace TurbinaDiseno
             double Pi1_ap_ga;
             double Pi1_ap_gap;
             double div;
-            double gamma2;
+            double vRelativa;
             int i = 1;
 
             error_old = 1e20;
@@ -813,8 +813,8 @@ namespace TurbinaDiseno
             {
                 // Cálculo de gamma y alfa en cada paso
                 gamma = Math.Atan((v1 * (1.0 - a)) / (omega * r * (1.0 + aprima)));
-                gamma2 = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
-                NumReynolds = gamma2 * lc / 1.75e-6;
+                vRelativa = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
+                NumReynolds = vRelativa * lc / 1.75e-6;
                 alfa = gamma - teta;
 
                 if (alfa <= 0)
@@ -852,8 +852,8 @@ namespace TurbinaDiseno
                 // Cálculo de Jacobiano con derivada por diferencias finitas
                 a *= 1.01;
                 gamma = Math.Atan((v1 * (1.0 - a)) / (omega * r * (1.0 + aprima)));
-                gamma2 = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
-                NumReynolds = gamma2 * lc / 1.75e-6;
+                vRelativa = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
+                NumReynolds = vRelativa * lc / 1.75e-6;
                 alfa = gamma - teta;
                 if (alfa <= 0)
                 {
@@ -872,8 +872,8 @@ namespace TurbinaDiseno
                 a = a_old;
                 aprima = aprima_old * 1.01;
                 gamma = Math.Atan((v1 * (1.0 - a)) / (omega * r * (1.0 + aprima)));
-                gamma2 = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
-                NumReynolds = gamma2 * lc / 1.75e-6;
+                vRelativa = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
+                NumReynolds = vRelativa * lc / 1.75e-6;
                 alfa = gamma - teta;
 
                 if (alfa <= 0)
@@ -918,8 +918,8 @@ namespace TurbinaDiseno
 
             // Datos obtenidos del estado final obtenido
             gamma = Math.Atan((v1 * (1.0 - a)) / (omega * r * (1.0 + aprima)));
-            gamma2 = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
-            NumReynolds = gamma2 * lc / 1.75e-6;
+            vRelativa = Math.Sqrt(v1 * (1.0 - a) * v1 * (1 - a) + omega * r * (1 + aprima) * omega * r * (1 + aprima));
+            NumReynolds = vRelativa * lc / 1.75e-6;
             alfa = gamma - teta;
             CL = Coef.GetCL(alfa, NumReynolds);
             CD = Coef.GetCD(alfa, NumReynolds);
@@ -936,9 +936,9 @@ namespace TurbinaDiseno
                 return false;
 
             Ficm = 4.0 * Math.PI * 1000.0 * r * v1 * v1 * (1.0 - a) * a * Fprandtl;
-            Fild = 500 * (CL * Math.Cos(gamma) + CD * Math.Sin(gamma)) * gamma2 * gamma2 * lc * Np;
+            Fild = 500 * (CL * Math.Cos(gamma) + CD * Math.Sin(gamma)) * vRelativa * vRelativa * lc * Np;
             Ticm = 4.0 * Math.PI * 1000.0 * r * r * r * v1 * omega * (1.0 - a) * aprima * Fprandtl;
-            Tild = 500 * (CL * Math.Sin(gamma) - CD * Math.Cos(gamma)) * gamma2 * gamma2 * lc * Np * r;
+            Tild = 500 * (CL * Math.Sin(gamma) - CD * Math.Cos(gamma)) * vRelativa * vRelativa * lc * Np * r;
             Picm = Ticm * omega;
             Pild = Tild * omega;
             //2*|Pi_ icm - Pi_ild|/|Pi_icm+Pi_ild|
