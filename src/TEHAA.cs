@@ -228,8 +228,6 @@ namespace TurbinaDiseno
                         // and marks the whole operating point as not fully positive in torque.
                         if (sec_i.Compute_FiTiPi(v1, N_palas, omega, r_tip, foutput, false))
                         {
-                            double Prandtl = sec_i.ComputeFprandtl(r_tip, N_palas);
-
                             Ptcm += sec_i.Picm;
                             Ptld += sec_i.Pild;
                             Ttcm += sec_i.Ticm;
@@ -296,7 +294,7 @@ namespace TurbinaDiseno
         }
         public void printCloudGeometry(StreamWriter foutput)
         {
-            double lc, teta, r, x, y, z, deltaLc, deltaTeta;
+            double lc, teta, r, x, y, deltaLc, deltaTeta;
             int nPuntosZ, nPuntosTeta;
 
             seccion_aspa sec_anterior = new seccion_aspa();
