@@ -134,8 +134,6 @@ namespace TurbinaDiseno
             Ticm = SO.Ticm;
             Tild = SO.Tild;
             v1 = SO.v1;
-            Ficm = SO.Ficm;
-            Fild = SO.Fild;
             Ficm_t = SO.Ficm_t;
             Fild_t = SO.Fild_t;
             Ficm_c = SO.Ficm_c;
